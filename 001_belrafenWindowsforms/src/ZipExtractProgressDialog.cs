@@ -208,8 +208,7 @@ namespace belrafen.Windows.forms
         {
             if (e.Error != null)
             {
-                // Only exceptions that escape DoWork arrive here; ZipExtract_DoWork catches them
-                // itself.
+                // An exception that stopped ZipExtract_DoWork arrives here.
                 _error = e.Error;
                 this.DialogResult = DialogResult.Abort;
             }
@@ -265,11 +264,10 @@ namespace belrafen.Windows.forms
             }
             catch (Exception ex)
             {
-                // Swallowing the exception here means RunWorkerCompleted sees no e.Error and
-                // reports OK with a null Result; DialogResult set from the worker thread is then
-                // overwritten by the completed handler.
+                // Kept in _error so the rest of the extraction is cancelled, and rethrown so that
+                // RunWorkerCompleted ends the dialog in Abort with Error set.
                 _error = ex;
-                this.DialogResult = DialogResult.Abort;
+                throw;
             }
             return;
         }

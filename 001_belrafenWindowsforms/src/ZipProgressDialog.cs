@@ -184,10 +184,10 @@ namespace belrafen.Windows.forms
             }
             catch (Exception ex)
             {
-                // Exceptions stop here and are kept in _error; they do not reach
-                // RunWorkerCompleted through e.Error.
+                // Kept in _error so the rest of the save is cancelled, and rethrown so that
+                // RunWorkerCompleted ends the dialog in Abort with Error set.
                 this._error = ex;
-                this.DialogResult = System.Windows.Forms.DialogResult.Abort;
+                throw;
             }
         }
 

@@ -420,7 +420,7 @@ namespace belrafen.BLC
                 conn.Open();
                 // xp_fileexist is checked on the SQL Server machine, so the path is resolved there
                 // and not on this client.
-                var dict = conn.Query("xp_fileexist", new { DirectoryPath = directoryPath}, CommandType.StoredProcedure).First();
+                var dict = conn.Query("xp_fileexist", new { DirectoryPath = directoryPath}, commandType: CommandType.StoredProcedure).First();
                 int count = 1;
                 foreach (KeyValuePair<string, object> kvp in dict)
                 {
@@ -519,7 +519,7 @@ namespace belrafen.BLC
             {
                 conn.Open();
                 var dictList = conn.Query(@"SELECT SERVERPROPERTY('productversion') AS ProductVersion", "");
-                foreach (var dict in dictList)
+                foreach (IDictionary<string, object> dict in dictList)
                 {
                     productVersion = Convert.ToString(dict["ProductVersion"]);
                 }
@@ -586,7 +586,7 @@ namespace belrafen.BLC
             {
                 conn.Open();
                 var dictList = conn.Query(sql.ToString(), new { login = login });
-                foreach (var dict in dictList)
+                foreach (IDictionary<string, object> dict in dictList)
                 {
                     principalId = Convert.ToString(dict["member_principal_id"]);
                 }

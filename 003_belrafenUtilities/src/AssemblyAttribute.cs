@@ -100,28 +100,14 @@ namespace belrafen.Utilities
 
         public static AssemblyCultureAttribute GetAssemblyCultureAttribute(Assembly assembly)
         {
-            AssemblyCultureAttribute attribute = null;
-
-            object[] asmattr = assembly.GetCustomAttributes(typeof(AssemblyCultureAttribute), false);
-            if (asmattr != null && asmattr.Length == 1)
-            {
-                attribute = asmattr[0] as AssemblyCultureAttribute;
-            }
-
-            return attribute;
+            // The culture is kept in the assembly name, not as a custom attribute.
+            return new AssemblyCultureAttribute(assembly.GetName().CultureName);
         }
 
         public static AssemblyVersionAttribute GetAssemblyVersionAttribute(Assembly assembly)
         {
-            AssemblyVersionAttribute attribute = null;
-
-            object[] asmattr = assembly.GetCustomAttributes(typeof(AssemblyVersionAttribute), false);
-            if (asmattr != null && asmattr.Length == 1)
-            {
-                attribute = asmattr[0] as AssemblyVersionAttribute;
-            }
-
-            return attribute;
+            // The version is kept in the assembly name, not as a custom attribute.
+            return new AssemblyVersionAttribute(assembly.GetName().Version.ToString());
         }
 
         public static AssemblyFileVersionAttribute GetAssemblyFileVersionAttribute(Assembly assembly)

@@ -12,7 +12,7 @@ namespace belrafen.Utilities
         public const Char Tab = '\t';
         public const Char VerticalTab = '\v';
         public const Char LineFeed = '\n';
-        public const Char FormFeed = '\r';
+        public const Char FormFeed = '\f';
         public const Char SingleQuote = '\'';
         public const Char DoubleQuote = '"';
         public const Char WhiteSpace = ' ';

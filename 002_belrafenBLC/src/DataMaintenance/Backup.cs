@@ -168,7 +168,7 @@ namespace belrafen.BLC.DataMaintenance
                                 pName2 = string.Format("{0}%", THUNDERBIRD_DATABSE_NAME.ToUpper())
                             });
 
-                    foreach (var result in queryResult)
+                    foreach (IDictionary<string, object> result in queryResult)
                     {
                         DataRow dr = dtDatabaseInfo.NewRow();
                         dr[(int)DataBaseInfoColIndex.DataBaseID] = result[DataBaseInfoColIndex.DataBaseID.ToString()];
@@ -509,7 +509,7 @@ namespace belrafen.BLC.DataMaintenance
         {
             string backupTypeString = Convert.ToString(scheduleRow[(int)XmlScheduleColIndex.Action]);
             // An Action value that is not a BackupType name makes Enum.Parse throw.
-            var backupType = (BackupType)Enum.Parse(typeof(BackupType), backupTypeString);
+            var backupType = (BackupType)System.Enum.Parse(typeof(BackupType), backupTypeString);
 
             string backupContent = string.Empty;
             switch (backupType)
@@ -1089,7 +1089,7 @@ namespace belrafen.BLC.DataMaintenance
                 dr[(int)XmlHistoryColIndex.BackupType] = backupType.ToString();
                 dr[(int)XmlHistoryColIndex.DatabaseName] = databaseName;
                 dr[(int)XmlHistoryColIndex.Action] = action.ToString();
-                dr[(int)XmlHistoryColIndex.ExecuteTime] = backupDateTime.ToString("yyyy/MM/dd HH:mm:ss");
+                dr[(int)XmlHistoryColIndex.Executiontime] = backupDateTime.ToString("yyyy/MM/dd HH:mm:ss");
                 dr[(int)XmlHistoryColIndex.Comment] = comment;
                 // A failed run records empty paths so that later pruning has no file to delete for
                 // it.
@@ -1334,7 +1334,7 @@ namespace belrafen.BLC.DataMaintenance
             using (MailMessage message = new MailMessage())
             {
                 // 送信者アドレス
-                message.From = new MailAddress((string)configData[(int)ConfigColIndex.FromMailAddress]);
+                message.From = new MailAddress((string)configData[(int)SystemSettingHelper.XmlConfigColIndex.MailSourceAddress]);
 
                 //  宛先アドレス
                 foreach (DataRow dataRow in dataSet.Tables[0].Rows)
@@ -1362,7 +1362,7 @@ namespace belrafen.BLC.DataMaintenance
                 {
                     //詳細エラーが存在するので添付ファイルに添付する
                     StringBuilder sbAttachment = new StringBuilder();
-                    sbAttachment.Append(ExceptionHelper.GetExportContexts(ex));
+                    sbAttachment.Append(ExceptionHelper.GetExportContexts(ex, 0));
                     //"Shift_Jis"
                     byte[] bytes = Encoding.GetEncoding("Shift_Jis").GetBytes(sbAttachment.ToString());
                     message.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(bytes), string.Format("詳細エラー情報_{0}.txt", DateTime.Now.ToString("yyyyMMddHHmmss"))));
@@ -1370,26 +1370,26 @@ namespace belrafen.BLC.DataMaintenance
 
                 // 使用するSMTPサーバーを設定
                 SmtpClient sc = new SmtpClient();
-                sc.Host = (string)configData[(int)ConfigColIndex.SmtpServer];
-                string port = (string)configData[(int)ConfigColIndex.SmtpPort];
+                sc.Host = (string)configData[(int)SystemSettingHelper.XmlConfigColIndex.MailSmtpSever];
+                string port = (string)configData[(int)SystemSettingHelper.XmlConfigColIndex.MailSmtpPort];
                 if (!string.IsNullOrEmpty(port))
                 {
                     sc.Port = Convert.ToInt32(port);
                 }
 
                 //認証が必要な場合は入力
-                string id = (string)configData[(int)ConfigColIndex.AuthenticationAccount];
+                string id = (string)configData[(int)SystemSettingHelper.XmlConfigColIndex.MailUser];
                 // Credentials are set only when an account is configured. Setting
                 // UseDefaultCredentials before Credentials leaves the explicit credential in
                 // effect.
                 if (id != string.Empty)
                 {
-                    string password = (string)configData[(int)ConfigColIndex.AuthenticationPassword];
+                    string password = (string)configData[(int)SystemSettingHelper.XmlConfigColIndex.MailPassword];
                     sc.UseDefaultCredentials = true;
                     sc.Credentials = new NetworkCredential(id, password);
                 }
 
-                sc.EnableSsl = Convert.ToBoolean(configData[(int)ConfigColIndex.SmtpServerSSL]);
+                sc.EnableSsl = Convert.ToBoolean(configData[(int)SystemSettingHelper.XmlConfigColIndex.MailSSL]);
 
                 // メッセージを送信
                 sc.Send(message);
@@ -1604,7 +1604,7 @@ namespace belrafen.BLC.DataMaintenance
             {
                 conn.Open();
                 var querySqlServerInfo = conn.Query("SELECT SERVERPROPERTY('productversion') AS ProductVersion, SERVERPROPERTY ('edition') AS Edition");
-                foreach (var result in querySqlServerInfo)
+                foreach (IDictionary<string, object> result in querySqlServerInfo)
                 {
                     productVersionString = Convert.ToString(result["ProductVersion"]);
                     edition = Convert.ToString(result["Edition"]);

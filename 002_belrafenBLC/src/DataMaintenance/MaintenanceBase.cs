@@ -29,6 +29,13 @@ public class MaintenanceBase
     /// <summary> バックアップ履歴のテーブル名 </summary>
     public const string BACKUP_HISOTRY_TABLE_NAME = "history";
 
+    /// <summary> バックアップ履歴ファイルのテーブルインデックス </summary>
+    public enum XmlDocumentIndex
+    {
+        /// <summary> 実施履歴 </summary>
+        HistroyData = 0
+    }
+
     /// <summary> メンテナンス作業用の接続タイムアウト時間 </summary>
     protected const int MAINTENANCE_CONNECTION_TIMEOUT = 60 * 15;
 
@@ -303,7 +310,7 @@ public class MaintenanceBase
         }
         catch (Exception ex)
         {
-            using (ExceptionDialog exDialog = new ExceptionDialog())
+            using (ExceptionDialog exDialog = new ExceptionDialog(null))
             {
                 exDialog.Show(ex, false);
             }
@@ -329,7 +336,7 @@ public class MaintenanceBase
         }
         catch (Exception ex)
         {
-            using (ExceptionDialog exDialog = new ExceptionDialog())
+            using (ExceptionDialog exDialog = new ExceptionDialog(null))
             {
                 exDialog.Show(ex, false);
             }
@@ -757,7 +764,7 @@ public class MaintenanceBase
         // A null exception shows nothing.
         if (ex == null) { return; }
 
-        using (ExceptionDialog exdialog = new ExceptionDialog())
+        using (ExceptionDialog exdialog = new ExceptionDialog(null))
         {
             exdialog.Show(ex, false);
         }

@@ -377,7 +377,7 @@ namespace belrafen.BLC.DataMaintenance
                 // below must finish inside the using block.
                 var processInfos = conn.Query(sql.ToString(), new { databaseName = databaseName }, null, false, MAINTENANCE_CONNECTION_TIMEOUT, CommandType.Text);
 
-                foreach (var processInfo in processInfos)
+                foreach (IDictionary<string, object> processInfo in processInfos)
                 {
                     infoList.Add(Convert.ToInt32(processInfo["spid"]));
                 }

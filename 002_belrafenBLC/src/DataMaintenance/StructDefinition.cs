@@ -27,7 +27,7 @@ namespace belrafen.BLC.DataMaintenance
         /// <summary>備考　ファイル一式、差分のみなど</summary>
         Comment,
         /// <summary>バックアップパス バックアップ先のパス</summary>
-        FilePath,
+        BackupFilePath,
         /// <summary>ログファイルパス メンテナンスログが出力されたパス</summary>
         LogFilePath,
         /// <summary>成否 0:成功 1:失敗</summary>
@@ -53,35 +53,44 @@ namespace belrafen.BLC.DataMaintenance
     public enum XmlScheduleColIndex
     {
         /// <summary>バックアップ種類　0:データベース 1:プログラムファイル 2:添付ファイル</summary>
-        BackupType,
+        Action,
         /// <summary>データベース名　スケジュール実施時のバックアップ対象データベース名 ファイルのみは「<!--ファイルのみ-->」</summary>
         DatabaseName,
         /// <summary>ログファイルバックアップ　0:未選択 1:選択 ※データベースのみ選択可 プログラム/ファイルは1を設定</summary>
-        TransactionLog,
+        Log,
         /// <summary>インデックス再構築　0:未選択 1:選択 ※データベースのみ選択可 プログラム/ファイルは1を設定</summary>
-        RebuildIndex,
+        Index,
         /// <summary>仮想サーバ名称　未使用　ブランク固定</summary>
         VirtualServerName,
         /// <summary>間隔単位　0:時間 1:日 2:週 3:月</summary>
-        Interval,
+        IntervalType,
         /// <summary>曜日　0:日 1:月 2:火 3:水 4:木 5:金 6:土 間隔単位が「週」の場合、「月,火」のように複数選択可能</summary>
-        DayOfWeek,
+        Weeks,
         /// <summary>日　1～31まで カレンダー表示する場合は-1～-6可能</summary>
-        Day,
+        Days,
         /// <summary>時間　HH:mm:ss形式 nullはブランク固定</summary>
-        Time,
+        ExecutionTime,
         /// <summary>実行間隔 1:1時間間隔 2:2時間間隔 3:3時間間隔 4:4時間 6:6時間 8:8時間 12:12時間</summary>
-        ExecutionInterval,
+        IntervalHour,
         /// <summary>間隔実行の間隔開始時刻</summary>
-        ExecutionTimeFrom,
+        StartTime,
         /// <summary>間隔実行の間隔終了時刻</summary>
-        ExecutionTimeTo,
+        FinishTime,
         /// <summary>備考　データベースで「ドキュメントはブランク可」とあるが、privateで変更する</summary>
         Comment,
         /// <summary>最終実行時刻</summary>
         LastExecutionTime,
         /// <summary>動作用フラグ 1:新規追加/更新 0:登録済み</summary>
         ActionFlag
+    }
+
+    /// <summary>
+    /// 送信先メールアドレス一覧の列インデックス
+    /// </summary>
+    public enum XmlSendMailAddressColIndex
+    {
+        /// <summary>送信先メールアドレス</summary>
+        MailAddress
     }
 
     /// <summary>

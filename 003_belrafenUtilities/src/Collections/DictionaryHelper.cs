@@ -66,7 +66,7 @@ namespace belrafen.Utilities.Collections
                         case DictionaryJoinType.LastWinning:
                             retDic[key] = value;
                             break;
-                        case DictionaryJoinType.Cancel:
+                        case DictionaryJoinType.FirstWinning:
                             continue;
                         default:
                             break;

@@ -81,7 +81,7 @@ namespace belrafen.Utilities.Collections
                                 string message = string.Format("項目 {0} は既に存在します。重複する項目の追加は許可されません。", obj.ToString());
                                 throw new Exception(message);
                             }
-                        case ListJoinType.Add:
+                        case ListJoinType.Join:
                             retList.Add(obj);
                             break;
                         case ListJoinType.Cancel:

@@ -428,7 +428,7 @@ namespace belrafen.Utilities.Database
 		/// <returns>DataTable</returns>
 		public static DataTable CreateDataTable(Type enumType, string tableName)
 		{
-			int				maxColumnIndex		= (int)Enum.GetMaxValue(enumType);
+			int				maxColumnIndex		= Convert.ToInt32(Enum.GetMaxValue(enumType));
 			return CreateDataTable(maxColumnIndex, enumType, tableName);
 		}
 

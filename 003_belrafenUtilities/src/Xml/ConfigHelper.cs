@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml;
 
@@ -228,9 +229,9 @@ namespace belrafen.Utilities.Xml
                 xmlDoc = new XmlDocument();
                 LoadXmlDocument(xmlDoc, fileInfo);
 
-                foreach (XmlElement element in xmlDoc[sElement])
+                foreach (XmlElement element in xmlDoc[sElement].ChildNodes.Cast<XmlNode>().ToList())
                 {
-                    if (element.Name == sElement)
+                    if (datas.ContainsKey(element.Name))
                     {
                         xmlDoc[sElement].RemoveChild(element);
                     }
