@@ -92,7 +92,9 @@ namespace belrafen.Tests
         {
             using (ProbeForm form = new ProbeForm { Text = "所有者" })
             {
-                Assert.NotNull(form.Icon);
+                // the shared icon is the blank placeholder: no pixel of it is drawn
+                System.Drawing.Bitmap icon = form.Icon.ToBitmap();
+                Assert.Equal(0, Enumerable.Range(0, 256).Count(i => icon.GetPixel(i % 16, i / 16).A != 0));
                 Assert.Equal("ＭＳ ゴシック", form.Font.OriginalFontName ?? form.Font.Name);
                 DialogResult result = DialogResult.None;
                 var seen = Ui.Run(() => result = form.Info("{0}件を{1}しました。", 3, "保存"));

@@ -221,6 +221,12 @@ namespace belrafen.Tests
             Assert.Equal("root", File.ReadAllText(Path.Combine(root, "root.txt")));
             Assert.Equal("temp", File.ReadAllText(Path.Combine(Blc.Install, "belrafen", "temp", "vs1", "cache.tmp")));
 
+            backup.SaveSchedule(-1, BackupType.AttachmentFile, "belrafen1", false, false, "vs1", "定期", Interval.Day, DateTime.Now, "", "", 0, DateTime.Now, DateTime.Now);
+            backup.BackupAttachementFilesBySchedule(0, "belrafen1", "vs1", "定期", new DateTime(2024, 8, 1));
+            DataRow row = Blc.History().Rows[1];
+            Assert.Equal(new object[] { "AttachmentFile", "belrafen1", "Schedule", "True" }, new[] { row[0], row[1], row[2], row[7] });
+            Assert.Equal(Ui.Entries(zip), Ui.Entries((string)row[(int)XmlHistoryColIndex.BackupFilePath]));
+
             WriteIniApplication(new[] { "A", "ROOTDIR", Path.Combine(Blc.Dir, "gone") });
             Assert.Throws<DirectoryNotFoundException>(() => backup.GetAttachmentPathDic("belrafen1", true));
         }

@@ -90,6 +90,11 @@ namespace belrafen.Tests
             Assert.Equal("x,y", read.Rows[1][1]);
             Assert.Equal("say \"hi\"", read.Rows[2][1]);
             Assert.Equal("b", read.Rows[4][0]);
+            Assert.Empty(reader.ErrorTable.Rows);
+            Assert.Equal(1, reader.Read(path, 1, true, 1).Columns.Count);
+            reader.IsFlexibleColumnCount = true;
+            File.AppendAllText(path, "x,y,z\r\n", Encoding.Default);
+            Assert.Equal(3, reader.Read(path, 1, true, 2).Columns.Count);
             Assert.Equal(new[] { "1", "2,3", "" }, reader.SplitRow("1,\"2,3\","));
             Assert.Throws<FileNotFoundException>(() => reader.Read(TempFile(".csv"), 0, false, 1));
         }
