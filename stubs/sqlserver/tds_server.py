@@ -338,7 +338,6 @@ class Handler(socketserver.BaseRequestHandler):
                     del SESSIONS[self.session.spid]
 
     def login(self, body):
-        r = Reader(body)
         fields = [struct.unpack("<HH", body[36 + 4 * i:40 + 4 * i]) for i in range(9)]
         get = lambda i: body[fields[i][0]:fields[i][0] + 2 * fields[i][1]]
         host, user = get(0).decode("utf-16-le"), get(1).decode("utf-16-le")
@@ -366,7 +365,7 @@ class Handler(socketserver.BaseRequestHandler):
         name = "Microsoft SQL Server"
         ack = b"\x01" + bytes([0x74, 0x00, 0x00, 0x04]) + b_varchar(name) + bytes([13, 0, 0x13, 0xA2])
         payload += b"\xad" + struct.pack("<H", len(ack)) + ack
-        if body[27] & 0x10 if len(body) > 27 else False:    # fExtension: acknowledge no features
+        if len(body) > 27 and body[27] & 0x10:              # fExtension: acknowledge no features
             payload += b"\xae\xff"
         self.send(bytes(payload) + done(0xFD, 0))
         return True
@@ -376,15 +375,15 @@ class Handler(socketserver.BaseRequestHandler):
             if ptype == 0x01:
                 skip = struct.unpack("<I", body[:4])[0]
                 sql = body[skip:].decode("utf-16-le")
-                out, _ = run_sql(self.session, sql, {})
-                return out + done(0xFD, 0x0010, 0)
+                out, count = run_sql(self.session, sql, {})
+                return out + done(0xFD, 0x0010, count)
             name, params = read_rpc(body)
             values = {p[0].lower(): p[2] for p in params}
             if name.lower() == "sp_executesql":
                 sql = params[0][2]
                 named = {p[0].lower(): p[2] for p in params[2:]}
-                out, _ = run_sql(self.session, sql, named)
-                return out + done(0xFF, 0x0011) + b"\x79" + struct.pack("<i", 0) + done(0xFE, 0)
+                out, count = run_sql(self.session, sql, named)
+                return out + done(0xFF, 0x0011, count) + b"\x79" + struct.pack("<i", 0) + done(0xFE, 0)
             out, returns = run_procedure(self.session, name, values, params)
             return out + b"\x79" + struct.pack("<i", 0) + returns + done(0xFE, 0)
         except SqlError as e:
