@@ -71,6 +71,16 @@ namespace belrafen.Tests
             return port;
         }
 
+        /// <summary>Waits up to ten seconds for a stand-in to listen on the port.</summary>
+        public static void WaitForPort(int port)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", port)) { return; } }
+                catch (SocketException) { Thread.Sleep(100); }
+            }
+        }
+
         public static DataTable History()
         {
             return new Backup().ReadBackupHistory().Tables[0];
@@ -91,11 +101,7 @@ namespace belrafen.Tests
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
             process.BeginOutputReadLine();
-            for (int i = 0; i < 50; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", Port)) { return; } }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
+            Blc.WaitForPort(Port);
         }
 
         public string Received(string expected)

@@ -35,11 +35,7 @@ namespace belrafen.Tests
             var info = new ProcessStartInfo("python3", string.Format("\"{0}\" --port {1} --data \"{2}\"",
                 Path.Combine(Blc.Repo, "stubs", "sqlserver", "tds_server.py"), Port, Data)) { UseShellExecute = false };
             process = Process.Start(info);
-            for (int i = 0; i < 100; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", Port)) { return; } }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
+            Blc.WaitForPort(Port);
         }
 
         public void Write(string name, string json)
