@@ -128,8 +128,11 @@ namespace belrafen.Tests
         [Fact]
         public void Settings_UpdateReadAndConnectionString()
         {
-            Assert.True(Blc.Settings.IsSystemConfigured());
+            Assert.False(Blc.Settings.IsSystemConfigured());
+            string file = Blc.Settings.ConfigFilePath;
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<SqlServerHost>", "<!-- SQL Server -->\n  <SqlServerHost>"));
             Blc.Settings.UpdateDatabaseConnection("127.0.0.1,14330", "sa", "p@ss", "sql");
+            Assert.True(Blc.Settings.IsSystemConfigured());
             Blc.Settings.UpdateMailServer("127.0.0.1", "25", "", "", "from@example.com", "False");
             DataTable config = Blc.Settings.GetSystemConfig();
             Assert.Equal("p@ss", config.Rows[0][(int)Col.SqlServerPassword]);
@@ -149,7 +152,13 @@ namespace belrafen.Tests
             config = Blc.Settings.GetSystemConfig();
             config.Rows[0][(int)Col.MailPassword] = "mail-pass";
             Blc.Settings.WriteSystemConfig(config);
+            Blc.Settings.UpdateBackupPath("db", "program", "file");
             Assert.Equal("mail-pass", Blc.Settings.GetSystemSettingValue(Col.MailPassword));
+            Assert.Equal("program", Blc.Settings.GetSystemSettingValue(Col.BackupPathProgram));
+            var doc = new System.Xml.XmlDocument();
+            doc.Load(file);
+            Assert.Equal("configuration", doc.DocumentElement.Name);
+            Assert.Equal(Enum.GetNames(typeof(Col)), doc.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>().Select(e => e.Name));
 
             File.Delete(Blc.Settings.ConfigFilePath);
             Assert.False(Blc.Settings.IsSystemConfigured());
@@ -241,6 +250,7 @@ namespace belrafen.Tests
             Assert.Contains(Backup.BELRAFEN_TASK_SCHEDULE, tasks);
             Assert.Contains(Backup.BELRAFEN_REPEAT_SCHEDULE, tasks);
             Assert.Contains("\"runs\": [\n   \"", tasks);
+            Assert.Contains("\"run\": \"" + Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "belrafen.Scheduler.exe") + "\"", tasks);
 
             backup.SaveSchedule(0, BackupType.Database, "belrafen2", false, true, "", "c", Interval.Week, new DateTime(2000, 1, 1, 4, 5, 0),
                 "Monday,Friday", "", 0, DateTime.Now, DateTime.Now);
@@ -300,6 +310,8 @@ namespace belrafen.Tests
                 Blc.Settings.UpdateMailSendAddress(new List<string> { "admin@example.com" });
                 Backup backup = new Backup();
                 SaveDailySchedule(backup, -1, BackupType.ProgramFile, "");
+                Directory.CreateDirectory(Path.Combine(Blc.Install, @"belrafen\include\exe\MaintenanceTool"));
+                File.WriteAllText(Path.Combine(Blc.Install, @"belrafen\include\exe\MaintenanceTool\settings.xml"), "x");
                 DateTime start = new DateTime(2024, 5, 1, 3, 30, 0);
                 var zips = new List<string>();
                 for (int i = 0; i < 3; i++)
@@ -311,6 +323,7 @@ namespace belrafen.Tests
                 Assert.Equal(new[] { "定期1", "定期2" }, history.Rows.Cast<DataRow>().Select(r => (string)r[(int)XmlHistoryColIndex.Comment]));
                 Assert.False(File.Exists(zips[0]));
                 Assert.True(File.Exists(zips[2]));
+                Assert.Equal(new[] { "BELRAFEN/index.cfm" }, Ui.Entries(zips[2]));
                 DataRow schedule = backup.ReadScheduleInfo().Tables[0].Rows[0];
                 Assert.Equal("False", schedule[(int)XmlScheduleColIndex.ActionFlag]);
                 Assert.Equal(start.AddDays(2).ToString(), schedule[(int)XmlScheduleColIndex.LastExecutionTime]);

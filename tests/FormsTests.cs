@@ -151,8 +151,17 @@ namespace belrafen.Tests
                     }
                     return false;
                 });
+                // the same dialog shown again holds only the new exception's tree
+                Ui.Run(() => dialog.Show(new ArgumentException("二回目")), null, f =>
+                {
+                    if (!(f is ExceptionForm)) { return false; }
+                    TreeView tree = Ui.Field<TreeView>(f, "tvwTree");
+                    found.Add(tree.Nodes.Count + ":" + tree.Nodes[0].Text);
+                    f.Close();
+                    return true;
+                });
             }
-            Assert.Equal(new[] { "外側>内側", "外側", "False", "True" }, found);
+            Assert.Equal(new[] { "外側>内側", "外側", "False", "True", "1:二回目" }, found);
             byte[] bytes = File.ReadAllBytes(path);
             Assert.Equal(new byte[] { 0xFF, 0xFE }, bytes.Take(2).ToArray());
             string text = Encoding.Unicode.GetString(bytes);
@@ -283,6 +292,27 @@ namespace belrafen.Tests
             {
                 Assert.Equal(DialogResult.Abort, d.ShowDialog());
                 Assert.NotNull(d.Error);
+            }
+
+            // an entry whose data fails its CRC stops both kinds of extraction
+            string damaged = Path.Combine(dir, "damaged.zip");
+            using (ZipFile zip = new ZipFile(Encoding.UTF8))
+            {
+                zip.CompressionLevel = Ionic.Zlib.CompressionLevel.None;
+                zip.AddEntry("A_ROOT/bad.txt", "0123456789abcdef");
+                zip.Save(damaged);
+            }
+            byte[] bytes = File.ReadAllBytes(damaged);
+            bytes[Encoding.ASCII.GetString(bytes).IndexOf("0123456789abcdef")] ^= 1;
+            File.WriteAllBytes(damaged, bytes);
+            foreach (var d in new[] { new ZipExtractProgressDialog(damaged, target), new ZipExtractProgressDialog(damaged, map) })
+            {
+                using (d)
+                {
+                    d.BelrafenInstallPath = install;
+                    Assert.Equal(DialogResult.Abort, d.ShowDialog());
+                    Assert.IsType<BadCrcException>(d.Error);
+                }
             }
         }
     }

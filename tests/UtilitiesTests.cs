@@ -65,6 +65,8 @@ namespace belrafen.Tests
             Assert.Equal(new byte[] { 1, 2, 1, 2, 1 }, ArrayValue.ResizeByteArray(new byte[] { 1, 2 }, 5));
             Assert.Equal(new byte[] { 1 ^ 4, 2 ^ 8 }, ArrayValue.ResizeByteArray(new byte[] { 1, 2, 4, 8 }, 2, OperatorType.Xor));
             Assert.Equal(new short[] { 3, 4 }, ArrayValue.ResizeShortArray(new short[] { 1, 4, 2 }, 2, OperatorType.Or));
+            Assert.Equal(new byte[] { 0xF0, 0x0C }, ArrayValue.ResizeByteArray(new byte[] { 0xFF, 0x0F, 0xF0, 0x3C }, 2, OperatorType.And));
+            Assert.Equal(new long[] { 6, 3 }, ArrayValue.ResizeLongArray(new long[] { 7, 3, 6 }, 2, OperatorType.And));
             Assert.Equal(new int[] { 5, 6 }, ArrayValue.ResizeIntArray(new int[] { 1, 2, 5, 6 }, 2));
             Assert.Equal(new long[] { 9, 9, 9 }, ArrayValue.ResizeLongArray(new long[] { 9 }, 3));
         }
@@ -95,6 +97,7 @@ namespace belrafen.Tests
             reader.IsFlexibleColumnCount = true;
             File.AppendAllText(path, "x,y,z\r\n", Encoding.Default);
             Assert.Equal(3, reader.Read(path, 1, true, 2).Columns.Count);
+            Assert.Equal(3, reader.ReadColumnCount);
             Assert.Equal(new[] { "1", "2,3", "" }, reader.SplitRow("1,\"2,3\","));
             Assert.Throws<FileNotFoundException>(() => reader.Read(TempFile(".csv"), 0, false, 1));
         }
@@ -177,6 +180,8 @@ namespace belrafen.Tests
             var holidays = new List<DateTime> { new DateTime(2024, 6, 1), new DateTime(2024, 6, 2), new DateTime(2024, 6, 30) };
             Assert.Equal(new DateTime(2024, 6, 3), DateTimeHelper.GetFirstBusinessDate(2024, 6, holidays));
             Assert.Equal(new DateTime(2024, 6, 29), DateTimeHelper.GetLastBusinessDate(2024, 6, holidays));
+            Assert.Equal(DateTime.MinValue, DateTimeHelper.GetLastDate(2026, 0));
+            Assert.Equal(DateTime.MinValue, DateTimeHelper.GetLastBusinessDate(2026, 13, holidays));
             Assert.Equal(new DateTime(2024, 6, 10), DateTimeHelper.GetDayOfWeekWithManyTimes(2024, 6, 2, DayOfWeek.Monday));
         }
 
@@ -288,7 +293,7 @@ namespace belrafen.Tests
             string saved = File.Exists(config) ? File.ReadAllText(config) : null;
             try
             {
-                File.WriteAllText(config, "<configuration><appSettings><add key=\"a\" value=\"1\"/><add key=\"b\" value=\"2\"/></appSettings></configuration>");
+                File.WriteAllText(config, "<configuration><appSettings><!-- backup --><add key=\"a\" value=\"1\"/><add key=\"b\" value=\"2\"/></appSettings></configuration>");
                 Assert.Equal("1", ConfigHelper.Read("a"));
                 Assert.Equal(2, ConfigHelper.Read().Count);
                 ConfigHelper.Remove("a");

@@ -128,6 +128,10 @@ namespace belrafen.Windows.forms {
                 this.picIcon.Image = sizeBitmap;
             }
 
+            // 前回表示した例外ツリーをクリアします。
+            this.tvwTree.Nodes.Clear();
+            this._treeDictionary.Clear();
+
             // 例外インスタンスがセットされていたら、例外情報を表示
             // 例外インスタンスがセットされていない場合は例外ビューは非表示
             if (this._exception != null) {

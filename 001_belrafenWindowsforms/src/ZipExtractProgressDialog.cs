@@ -372,15 +372,14 @@ namespace belrafen.Windows.forms
                         // Clears leftover .tmp/.PendingOverwrite files, but builds their path from
                         // ExtractPath, which this constructor set to an empty string.
                         DeletePendigOverriteFile(entry.FileName);
-                        // Per-entry failures are only written to the console; extraction goes on
-                        // with the next entry and the dialog still ends with OK.
+                        // An IOException (such as a locked file) is only written to the console;
+                        // extraction goes on with the next entry. Other failures stop it.
                         Console.WriteLine(ex.Message);
                         return;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        Console.WriteLine(ex.Message);
-                        return;
+                        throw;
                     }
                 }
 
@@ -513,10 +512,9 @@ namespace belrafen.Windows.forms
                     Console.WriteLine(ex.Message);
                     return;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    Console.WriteLine(ex.Message);
-                    return;
+                    throw;
                 }
             });
         }

@@ -187,10 +187,8 @@ namespace belrafen.BLC
         public bool IsSystemConfigured()
         {
             var dttl = this.GetSystemConfig();
-            var newdttl = this.CreateEmptySystemConfig();
-            // Compared with the empty table row by row. Any stored value that differs from the
-            // empty table counts as configured, not only the SQL Server settings.
-            return !dttl.AsEnumerable().SequenceEqual(newdttl.AsEnumerable(), DataRowComparer.Default);
+            // SQLServerのホスト名が設定されていれば設定済みとみなす
+            return dttl.Rows.Count != 0 && !string.IsNullOrEmpty(Convert.ToString(dttl.Rows[0][(int)XmlConfigColIndex.SqlServerHost]));
         }
 
         /// <summary>
@@ -254,13 +252,13 @@ namespace belrafen.BLC
             dtConfig.Rows[0][(int)XmlConfigColIndex.SqlServerPassword] = SymmetricCrypt.Encrypt(password);
             dtConfig.Rows[0][(int)XmlConfigColIndex.MailPassword] = SymmetricCrypt.Encrypt(mailPassword);
 
-            using (DataSet ds = new DataSet())
+            // configuration 要素の下に列ごとの要素を列の順に書き込む（Update系メソッドと同じ形式）
+            Dictionary<string, string> datas = new Dictionary<string, string>();
+            foreach (DataColumn column in dtConfig.Columns)
             {
-                // A copy is added because a DataTable that already belongs to another DataSet
-                // cannot be added to a second one.
-                ds.Tables.Add(dtConfig.Copy());
-                XmlHelper.Write(ds, this.ConfigFilePath);
+                datas.Add(column.ColumnName, Convert.ToString(dtConfig.Rows[0][column]));
             }
+            ConfigHelper.Write(this.ConfigFilePath, CONFIG_ELEMENT_NAME, datas);
         }   
  
         /// <summary>

@@ -29,7 +29,8 @@ namespace belrafen.Utilities
                     switch (type)
                     {
                         case OperatorType.And:
-                            Ret[RetIndex++] &= value[SrcIndex];
+                            Ret[RetIndex] = (SrcIndex < size) ? value[SrcIndex] : (byte)(Ret[RetIndex] & value[SrcIndex]);
+                            RetIndex++;
                             break;
                         case OperatorType.Or:
                             Ret[RetIndex++] |= value[SrcIndex];
@@ -80,7 +81,8 @@ namespace belrafen.Utilities
                     switch (type)
                     {
                         case OperatorType.And:
-                            Ret[RetIndex++] &= value[SrcIndex];
+                            Ret[RetIndex] = (SrcIndex < size) ? value[SrcIndex] : (short)(Ret[RetIndex] & value[SrcIndex]);
+                            RetIndex++;
                             break;
                         case OperatorType.Or:
                             Ret[RetIndex++] |= value[SrcIndex];
@@ -131,7 +133,8 @@ namespace belrafen.Utilities
                     switch (type)
                     {
                         case OperatorType.And:
-                            Ret[RetIndex++] &= value[SrcIndex];
+                            Ret[RetIndex] = (SrcIndex < size) ? value[SrcIndex] : (Ret[RetIndex] & value[SrcIndex]);
+                            RetIndex++;
                             break;
                         case OperatorType.Or:
                             Ret[RetIndex++] |= value[SrcIndex];
@@ -182,7 +185,8 @@ namespace belrafen.Utilities
                     switch (type)
                     {
                         case OperatorType.And:
-                            Ret[RetIndex++] &= value[SrcIndex];
+                            Ret[RetIndex] = (SrcIndex < size) ? value[SrcIndex] : (Ret[RetIndex] & value[SrcIndex]);
+                            RetIndex++;
                             break;
                         case OperatorType.Or:
                             Ret[RetIndex++] |= value[SrcIndex];

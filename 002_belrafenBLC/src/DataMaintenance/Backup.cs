@@ -1883,11 +1883,12 @@ namespace belrafen.BLC.DataMaintenance
                
                 string programPath = GetBelrafenProgramPath();
                
-                string tempPath = Path.Combine(programPath, "temp");
+                string tempPath = Path.Combine(programPath, "belrafen\\temp");
+                string maintenanceToolPath = Path.Combine(programPath, "belrafen\\include\\exe\\MaintenanceTool");
 
-                // This path differs from the manual backup: temp is taken directly under the
-                // program folder, and the maintenance tool's xml files are not excluded.
-                string selectionCriteria = string.Format("name != {0}\\*.*", tempPath);
+                // As in the manual backup, the temp folder and the maintenance tool's xml files are
+                // left out.
+                string selectionCriteria = string.Format("(name != {0}\\*.* AND name != {1}\\*.xml)", tempPath, maintenanceToolPath);
 
                 using (ZipFile zip = new ZipFile(Encoding.UTF8))
                 {

@@ -221,6 +221,7 @@ namespace belrafen.Utilities.CSV
                             AdjustColumnCount(columnCount, dt, ref vals);
 
                             SetDataTableColumns(dt, vals);
+                            this.readColumnCount = dt.Columns.Count;
                         }
                         else
                         {

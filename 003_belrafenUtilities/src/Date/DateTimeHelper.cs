@@ -92,9 +92,9 @@ namespace belrafen.Utilities.Date
                 }
                 else
                 {
-                    // The first day plus one month minus one day gives the last day; for February
-                    // 2024 that is 2024-03-01 - 1 = 2024-02-29.
-                    return GetFirstDate(year, month).AddMonths(1).AddDays(-1);
+                    // The month's day count gives the last day; for February 2024 that is 2024-02-29.
+                    // An invalid year or month throws into the catch below.
+                    return new DateTime(year, month, DateTime.DaysInMonth(year, month));
                 }
             }
             catch

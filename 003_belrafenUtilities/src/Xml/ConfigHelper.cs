@@ -57,7 +57,7 @@ namespace belrafen.Utilities.Xml
 
                 // This loop throws if the configuration or appSettings element is missing, or if a
                 // child is not an element. The failure is reported as ApplicationException.
-                foreach (XmlElement element in acXmlDoc[xmlElementConfiguration][xmlElementAppSettings])
+                foreach (XmlElement element in acXmlDoc[xmlElementConfiguration][xmlElementAppSettings].OfType<XmlElement>())
                 {
                     // Keys are compared case-sensitively, and the first matching add entry wins.
                     // An add entry without a key attribute throws.
@@ -109,7 +109,7 @@ namespace belrafen.Utilities.Xml
                 acXmlDoc.Load(acFileInfo.FullName);
 
                 string key, value;
-                foreach (XmlElement element in acXmlDoc[xmlElementConfiguration][xmlElementAppSettings])
+                foreach (XmlElement element in acXmlDoc[xmlElementConfiguration][xmlElementAppSettings].OfType<XmlElement>())
                 {
                     if (element.Name == xmlElementAdd)
                     {
@@ -169,7 +169,7 @@ namespace belrafen.Utilities.Xml
                 // document element; for a new file that is "configuration". Each entry here is a
                 // child element named by the key, with the value as its text, not an add entry of
                 // the kind Read looks for.
-                foreach (XmlElement element in xmlDoc[sElement])
+                foreach (XmlElement element in xmlDoc[sElement].OfType<XmlElement>())
                 {
                     if (element.Name == key)
                     {
@@ -229,7 +229,7 @@ namespace belrafen.Utilities.Xml
                 xmlDoc = new XmlDocument();
                 LoadXmlDocument(xmlDoc, fileInfo);
 
-                foreach (XmlElement element in xmlDoc[sElement].ChildNodes.Cast<XmlNode>().ToList())
+                foreach (XmlElement element in xmlDoc[sElement].ChildNodes.OfType<XmlElement>().ToList())
                 {
                     if (datas.ContainsKey(element.Name))
                     {
@@ -286,7 +286,7 @@ namespace belrafen.Utilities.Xml
                 xmlDoc = new XmlDocument();
                 LoadXmlDocument(xmlDoc, fileInfo);
 
-                foreach (XmlElement element in xmlDoc[xmlElementConfiguration][xmlElementAppSettings])
+                foreach (XmlElement element in xmlDoc[xmlElementConfiguration][xmlElementAppSettings].OfType<XmlElement>())
                 {
                     if (element.Name == xmlElementAdd && element.Attributes[xmlAttributesKey].Value == key)
                     {
@@ -336,7 +336,7 @@ namespace belrafen.Utilities.Xml
                 // The children are copied first, because removing from the live child list while
                 // enumerating it would disturb the loop.
                 List<XmlElement> elements = new List<XmlElement>();
-                foreach (XmlElement element in xmlDoc[xmlElementConfiguration][xmlElementAppSettings])
+                foreach (XmlElement element in xmlDoc[xmlElementConfiguration][xmlElementAppSettings].OfType<XmlElement>())
                 {
                     elements.Add(element);
                 }
