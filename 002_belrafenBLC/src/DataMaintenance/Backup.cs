@@ -1054,6 +1054,22 @@ namespace belrafen.BLC.DataMaintenance
 
         /// ------------------------------------------------------------------
         /// <summary>
+        ///     プログラムファイルバックアップの対象ファイルの選択条件を作成する。
+        /// </summary>
+        /// <param name="programPath">プログラムフォルダ</param>
+        /// <returns>選択条件</returns>
+        /// ------------------------------------------------------------------
+        private string CreateProgramSelectionCriteria(string programPath)
+        {
+            // Leaves out the temp folder and the maintenance tool's xml files from the program
+            // zip.
+            string tempPath = Path.Combine(programPath, "belrafen\\temp");
+            string maintenanceToolPath = Path.Combine(programPath, "belrafen\\include\\exe\\MaintenanceTool");
+            return string.Format("(name != {0}\\*.* AND name != {1}\\*.xml)", tempPath, maintenanceToolPath);
+        }
+
+        /// ------------------------------------------------------------------
+        /// <summary>
         /// 取得履歴をXMLファイルに記録する。
         /// </summary>
         /// <param name="backupType">バックアップ種別</param>
@@ -1697,11 +1713,7 @@ namespace belrafen.BLC.DataMaintenance
             string backupFilePath = CreateProgramBackupFilePath(backUpDirPath, true);
 
             string programPath = GetBelrafenProgramPath();
-            // Leaves out the temp folder and the maintenance tool's xml files from the program
-            // zip.
-            string tempPath = Path.Combine(programPath, "belrafen\\temp");
-            string maintenanceToolPath = Path.Combine(programPath, "belrafen\\include\\exe\\MaintenanceTool");
-            string selectionCriteria = string.Format("(name != {0}\\*.* AND name != {1}\\*.xml)", tempPath, maintenanceToolPath);
+            string selectionCriteria = CreateProgramSelectionCriteria(programPath);
 
             DialogResult dialogResult = DialogResult.OK;
             Exception exception = null;
@@ -1883,12 +1895,7 @@ namespace belrafen.BLC.DataMaintenance
                
                 string programPath = GetBelrafenProgramPath();
                
-                string tempPath = Path.Combine(programPath, "belrafen\\temp");
-                string maintenanceToolPath = Path.Combine(programPath, "belrafen\\include\\exe\\MaintenanceTool");
-
-                // As in the manual backup, the temp folder and the maintenance tool's xml files are
-                // left out.
-                string selectionCriteria = string.Format("(name != {0}\\*.* AND name != {1}\\*.xml)", tempPath, maintenanceToolPath);
+                string selectionCriteria = CreateProgramSelectionCriteria(programPath);
 
                 using (ZipFile zip = new ZipFile(Encoding.UTF8))
                 {

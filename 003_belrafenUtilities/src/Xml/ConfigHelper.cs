@@ -55,8 +55,8 @@ namespace belrafen.Utilities.Xml
                 acXmlDoc.XmlResolver = null;
                 acXmlDoc.Load(acFileInfo.FullName);
 
-                // This loop throws if the configuration or appSettings element is missing, or if a
-                // child is not an element. The failure is reported as ApplicationException.
+                // This loop throws if the configuration or appSettings element is missing. The
+                // failure is reported as ApplicationException.
                 foreach (XmlElement element in acXmlDoc[xmlElementConfiguration][xmlElementAppSettings].OfType<XmlElement>())
                 {
                     // Keys are compared case-sensitively, and the first matching add entry wins.
