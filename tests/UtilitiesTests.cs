@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Xunit;
@@ -99,6 +100,10 @@ namespace belrafen.Tests
             Assert.Equal(3, reader.Read(path, 1, true, 2).Columns.Count);
             Assert.Equal(3, reader.ReadColumnCount);
             Assert.Equal(new[] { "1", "2,3", "" }, reader.SplitRow("1,\"2,3\","));
+            // no quotation marks: quotes are kept as data
+            reader.StartQuotationMark = null;
+            reader.EndQuotationMark = null;
+            Assert.Equal(new[] { "\"1", "2\"" }, reader.SplitRow("\"1,2\""));
             Assert.Throws<FileNotFoundException>(() => reader.Read(TempFile(".csv"), 0, false, 1));
         }
 
@@ -216,6 +221,24 @@ namespace belrafen.Tests
             Assert.Contains("outer", export);
             Assert.Contains("inner", export);
             Assert.Equal(string.Empty, ExceptionHelper.CreateMessage(null));
+
+            // a host with no managed entry assembly still gets the report
+            AppDomain domain = AppDomain.CreateDomain("no entry assembly", null, new AppDomainSetup { ApplicationBase = Blc.Bin });
+            try
+            {
+                domain.DoCallBack(ReportWithoutEntryAssembly);
+                Assert.Contains("outer", (string)domain.GetData("report"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void ReportWithoutEntryAssembly()
+        {
+            Exception ex = new InvalidOperationException("outer");
+            AppDomain.CurrentDomain.SetData("report", ExceptionHelper.CreateMessage(ex) + ExceptionHelper.GetExportContexts(ex, 0));
         }
 
         [Fact]
@@ -245,6 +268,7 @@ namespace belrafen.Tests
             Assert.True(StringHelper.IsNumberOnly("123"));
             Assert.False(StringHelper.IsUpperOnly("aB"));
             Assert.NotEqual("a(b)", StringHelper.Escape("a(b)"));
+            Assert.Equal("50[%][_]a[[]b]", StringHelper.Escape("50%_a[b]"));
             Assert.Equal('\f', ControlChars.FormFeed);
 
             Assert.Equal(5, ByteString.LengthB("aあい"));
@@ -264,7 +288,15 @@ namespace belrafen.Tests
             t.Columns.Add("Id", typeof(int));
             t.Rows.Add(3);
             XmlHelper.Write(ds, xml);
+            // files in the working directory are left alone, whatever their names
+            string[] others = new[] { DateTime.Now, DateTime.Now.AddSeconds(1) }.Select(time => Path.Combine(Environment.CurrentDirectory, time.ToString("yyyyMMddhhmmss") + ".xml")).ToArray();
+            foreach (string other in others) { File.WriteAllText(other, "other"); }
             Assert.Equal("3", XmlHelper.Read(xml).Tables["row"].Rows[0]["Id"]);
+            foreach (string other in others)
+            {
+                Assert.Equal("other", File.ReadAllText(other));
+                File.Delete(other);
+            }
             XmlHelper.WriteWithSchema(ds, xml);
             DataSet typed = XmlHelper.ReadWithSchema(xml);
             Assert.Equal(typeof(int), typed.Tables["row"].Columns["Id"].DataType);

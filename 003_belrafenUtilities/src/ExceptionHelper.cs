@@ -30,12 +30,10 @@ namespace belrafen.Utilities
             try
             {
                 builder = new StringBuilder();
-                // GetEntryAssembly can return null when no managed entry point exists, and
-                // asm.ManifestModule below would then throw.
+                // GetEntryAssembly can return null when no managed entry point exists, and the
+                // entry assembly may have no AssemblyTitleAttribute; both are then left blank.
                 asm = Assembly.GetEntryAssembly();
-                // If the entry assembly has no AssemblyTitleAttribute, title is null and
-                // title.Title below throws.
-                title = (AssemblyTitleAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyTitleAttribute));
+                title = asm == null ? null : (AssemblyTitleAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyTitleAttribute));
 
                 #region 例外情報作成
                 builder.AppendLine("【 基本情報 】");
@@ -44,8 +42,8 @@ namespace belrafen.Utilities
                 builder.AppendLine();
                 
                 builder.AppendLine("【 実行時情報 】");
-                builder.AppendFormat("アセンブリ         : {0}\r\n", asm.ManifestModule.Name);
-                builder.AppendFormat("アプリケーション名 : {0}\r\n", title.Title);
+                builder.AppendFormat("アセンブリ         : {0}\r\n", asm == null ? null : asm.ManifestModule.Name);
+                builder.AppendFormat("アプリケーション名 : {0}\r\n", title == null ? null : title.Title);
                 builder.AppendLine();
                 
                 builder.AppendLine("【 例外情報 】");
@@ -88,7 +86,7 @@ namespace belrafen.Utilities
             {
                 sBuilder = new StringBuilder();
                 asm = Assembly.GetEntryAssembly();
-                title = (AssemblyTitleAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyTitleAttribute));
+                title = asm == null ? null : (AssemblyTitleAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyTitleAttribute));
 
                 // Each level of nesting adds one tab, so inner exceptions are indented under their
                 // outer exception.
@@ -104,8 +102,8 @@ namespace belrafen.Utilities
                     sBuilder.AppendLine();
 
                     sBuilder.AppendLine("【 実行時情報 】");
-                    sBuilder.AppendFormat("アセンブリ         : {0}\r\n", asm.ManifestModule.Name);
-                    sBuilder.AppendFormat("アプリケーション名 : {0}\r\n", title.Title);
+                    sBuilder.AppendFormat("アセンブリ         : {0}\r\n", asm == null ? null : asm.ManifestModule.Name);
+                    sBuilder.AppendFormat("アプリケーション名 : {0}\r\n", title == null ? null : title.Title);
                     sBuilder.AppendFormat("例外発生日時       : {0}\r\n", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                     sBuilder.AppendLine();
 

@@ -447,7 +447,7 @@ namespace belrafen.Utilities.CSV
                     break;
                 }
 
-                int n1 = value.IndexOf(stat = (value.ToCharArray()[i] == Convert.ToChar(this.startQuotationMark) ? this.endQuotationMark + this.separate : this.separate), i += (value.ToCharArray()[i] == Convert.ToChar(this.startQuotationMark) ? 1 : 0));
+                int n1 = value.IndexOf(stat = (value[i].ToString() == this.startQuotationMark ? this.endQuotationMark + this.separate : this.separate), i += (value[i].ToString() == this.startQuotationMark ? 1 : 0));
                 int vLength = n1 - i;
 
                 // 後続の区切り文字が見つからない場合（最終列）、IndexOfは-1を返す
@@ -457,7 +457,7 @@ namespace belrafen.Utilities.CSV
                     {
                         vLength = value.Length - i;
                     }
-                    if (stat.ToCharArray()[0] == Convert.ToChar(this.endQuotationMark))
+                    if (stat[0].ToString() == this.endQuotationMark)
                     {
                         vLength--;
                     }

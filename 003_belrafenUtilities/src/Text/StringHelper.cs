@@ -210,6 +210,8 @@ namespace belrafen.Utilities.Text
             }
 
             string[] masks = new string[] {
+                "[",
+                "_",
                 "~",
                 "(",
                 ")",
@@ -241,9 +243,8 @@ namespace belrafen.Utilities.Text
                 else
                 {
                     // Every other listed character is wrapped in brackets; for example, "50%"
-                    // becomes "50[%]". '[' and ']' are not in the list, so brackets added by
-                    // earlier passes are never wrapped again, and the order of the list does not
-                    // change the result.
+                    // becomes "50[%]". '[' comes first in the list and ']' is not in it, so
+                    // brackets added by later passes are never wrapped again.
                     retValue = retValue.Replace(text, "[" + text + "]");
                 }
             }

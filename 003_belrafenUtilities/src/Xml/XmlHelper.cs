@@ -36,15 +36,14 @@ namespace belrafen.Utilities.Xml
                 throw new FileNotFoundException("xmlFilePath パラメータで指定された XML ファイルが見つかりません。", xmlFilePath);
             }
 
-            // The copy goes into the current working directory, named from the current time to the
-            // second, so that directory must be writable.
-            string tempName = string.Format("{0}.xml", DateTime.Now.ToString("yyyyMMddhhmmss"));
-            string tempPath = Path.Combine(Environment.CurrentDirectory, tempName);
+            // The copy goes into a new file of its own in the temporary folder, so calls never
+            // share or overwrite a copy.
+            string tempPath = Path.GetTempFileName();
 
             try
             {
                 // Data is parsed from the copy; the original is only opened by File.Copy.
-                // Overwrite is allowed, so an existing file of the same name is replaced.
+                // Overwrite is allowed, so the empty file made for the copy is replaced.
                 File.Copy(xmlFilePath, tempPath, true);
 
                 //── 指定したパスに読込みモードでファイルを開く
@@ -344,10 +343,10 @@ namespace belrafen.Utilities.Xml
             }
 
             string newPath = path;
-            // Everything from the last dot on is dropped, so "a.xml" gives "a". A path with no dot
-            // is kept whole, so "a" gives "a.xsd".
+            // Everything from the last dot of the file name on is dropped, so "a.xml" gives "a". A
+            // file name with no dot is kept whole, so "a" and "v1.0\a" give "a.xsd" and "v1.0\a.xsd".
             int index = newPath.LastIndexOf('.');
-            if (index >= 0)
+            if (index > newPath.LastIndexOfAny(new char[] { '\\', '/' }))
             {
                 newPath = newPath.Substring(0, index);
             }
