@@ -67,6 +67,13 @@ namespace belrafen.Tests
             return dir;
         }
 
+        /// <summary>Shows a zip dialog and presses its cancel button as soon as the work starts.</summary>
+        public static DialogResult ShowAndCancel(Form dialog)
+        {
+            dialog.Shown += (s, e) => Field<belrafen.Controls.Button>(dialog, "btnCancel").PerformClick();
+            return dialog.ShowDialog();
+        }
+
         public static List<string> Entries(string zipPath)
         {
             using (ZipFile zip = ZipFile.Read(zipPath))
@@ -162,6 +169,14 @@ namespace belrafen.Tests
                 });
             }
             Assert.Equal(new[] { "外側>内側", "外側", "False", "True", "1:二回目" }, found);
+            // a dialog that nobody disposes leaves its form to the UI thread when it is finalized
+            ExceptionForm abandoned = null;
+            var thread = new System.Threading.Thread(() => abandoned = Ui.Field<ExceptionForm>(new ExceptionDialog(null), "form"));
+            thread.Start();
+            thread.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(abandoned.IsDisposed);
             byte[] bytes = File.ReadAllBytes(path);
             Assert.Equal(new byte[] { 0xFF, 0xFE }, bytes.Take(2).ToArray());
             string text = Encoding.Unicode.GetString(bytes);
@@ -239,7 +254,7 @@ namespace belrafen.Tests
         }
 
         [Fact]
-        public void ZipProgressDialog_FailureEndsInAbortWithError()
+        public void ZipProgressDialog_FailureEndsInAbortWithErrorAndCancelInCancel()
         {
             string root = MakeTree();
             using (var d = new ZipProgressDialog(root, Path.Combine(root, "missing", "x.zip"), ""))
@@ -252,6 +267,13 @@ namespace belrafen.Tests
                 Assert.Equal(DialogResult.Abort, d.ShowDialog());
                 Assert.NotNull(d.Error);
             }
+
+            for (int i = 0; i < 50; i++) { File.WriteAllText(Path.Combine(root, "sub", i + ".txt"), new string('x', 10000)); }
+            using (var d = new ZipProgressDialog(root, Path.Combine(root, "..", "cancelled.zip"), "") { UseCancel = true })
+            {
+                Assert.Equal(DialogResult.Cancel, Ui.ShowAndCancel(d));
+            }
+            Assert.False(File.Exists(Path.Combine(root, "..", "cancelled.zip")));
         }
 
         [Fact]
@@ -314,6 +336,35 @@ namespace belrafen.Tests
                     Assert.IsType<BadCrcException>(d.Error);
                 }
             }
+
+            // a target file that cannot be written (a folder stands in its place) stops both kinds of extraction
+            foreach (string blocked in new[] { Path.Combine(target, "prog", "a.txt"), Path.Combine(rootDir, "r.txt") })
+            {
+                File.Delete(blocked);
+                Directory.CreateDirectory(Path.Combine(blocked, "x"));
+            }
+            foreach (var d in new[] { new ZipExtractProgressDialog(zipPath, target), new ZipExtractProgressDialog(zipPath, map) })
+            {
+                using (d)
+                {
+                    d.BelrafenInstallPath = install;
+                    Assert.Equal(DialogResult.Abort, d.ShowDialog());
+                    Assert.IsAssignableFrom<IOException>(d.Error);
+                }
+            }
+
+            // the cancel button stops the extraction
+            string many = Path.Combine(dir, "many.zip");
+            using (ZipFile zip = new ZipFile(Encoding.UTF8))
+            {
+                for (int i = 0; i < 50; i++) { zip.AddEntry("many/" + i + ".txt", new string('x', 10000)); }
+                zip.Save(many);
+            }
+            using (var d = new ZipExtractProgressDialog(many, target) { UseCancel = true })
+            {
+                Assert.Equal(DialogResult.Cancel, Ui.ShowAndCancel(d));
+            }
+            Assert.False(File.Exists(Path.Combine(target, "many", "49.txt")));
         }
     }
 }

@@ -56,7 +56,8 @@ namespace belrafen.Windows.forms {
         /// </remarks>
         /// <seealso cref="GC"/>
         ~ExceptionDialog() {
-            this.Dispose();
+            // The form belongs to the UI thread, so the finalizer thread leaves it alone.
+            this.Dispose(false);
         }
         #endregion
         

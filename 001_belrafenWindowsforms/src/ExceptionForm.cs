@@ -278,10 +278,10 @@ namespace belrafen.Windows.forms {
 
             if (this._isShowMessage) {
                 this.MinimumSize = openingMinFormSize;
-                this.Size = this._openingFormSize;
                 // An empty size removes the upper limit set while collapsed, so the opened form
-                // can grow freely.
+                // can grow freely and gets back its remembered width.
                 this.MaximumSize = Size.Empty;
+                this.Size = this._openingFormSize;
             }
             else {
                 // The opened size is only remembered in the normal window state, so a maximized
@@ -289,12 +289,16 @@ namespace belrafen.Windows.forms {
                 if (this.WindowState == FormWindowState.Normal) {
                     this._openingFormSize = this.Size;
                 }
+                // Collapsing resizes the form, and OnSizeChanged would store that width as the
+                // opened one, so the opened size is kept here and put back afterwards.
+                Size openingFormSize = this._openingFormSize;
 
                 this.MinimumSize = closingMinFormSize;
                 this.Size = this._closingFormSize;
                 // Setting minimum and maximum to the same size locks the collapsed form at
                 // 640x286. The sizing grip is hidden to match.
                 this.MaximumSize = closingMinFormSize;
+                this._openingFormSize = openingFormSize;
             }
 
             this.pnlMessage.ResumeLayout();

@@ -261,6 +261,11 @@ namespace belrafen.Windows.forms
                         ExtractProgramFiles(zip);
                     }
                 }
+                // A cancel pressed during extraction ends the dialog in Cancel.
+                if (bgwWorker.CancellationPending)
+                {
+                    e.Cancel = true;
+                }
             }
             catch (Exception ex)
             {
@@ -285,9 +290,9 @@ namespace belrafen.Windows.forms
         /// <param name="e">発生イベント内容</param>
         private void Zip_ExtractProgress(object sender, ExtractProgressEventArgs e)
         {
-            if (_error != null)
+            if (_error != null || BackgroundWorker.CancellationPending)
             {
-                // エラーが発生していた場合はイベント発生者のCancelフラグへTrueをセットする。
+                // エラーが発生していた場合、またはキャンセル要求があった場合はイベント発生者のCancelフラグへTrueをセットする。
                 e.Cancel = true;
             }
 
@@ -369,13 +374,13 @@ namespace belrafen.Windows.forms
                     }
                     catch (System.IO.IOException ex)
                     {
-                        // Clears leftover .tmp/.PendingOverwrite files, but builds their path from
-                        // ExtractPath, which this constructor set to an empty string.
-                        DeletePendigOverriteFile(entry.FileName);
-                        // An IOException (such as a locked file) is only written to the console;
-                        // extraction goes on with the next entry. Other failures stop it.
+                        // Clears leftover .tmp/.PendingOverwrite files beside the flattened target
+                        // file; ExtractPath is empty here, so the target directory is given whole.
+                        DeletePendigOverriteFile(Path.Combine(extractDir, Path.GetFileName(entry.FileName)));
+                        // An IOException (such as a locked file) is written to the console and,
+                        // like other failures, stops the extraction.
                         Console.WriteLine(ex.Message);
-                        return;
+                        throw;
                     }
                     catch (Exception)
                     {
@@ -407,13 +412,12 @@ namespace belrafen.Windows.forms
             var path = string.Empty;
             foreach (var pathPair in ExtractPathDic)
             {
-                // Matches the key anywhere in the entry name, not only at the start, so
-                // "x/docs/a.txt" matches a "docs" key.
-                if (0 <= fileName.IndexOf(pathPair.Key))
+                // Matches the key followed by "/" anywhere in the entry name, not only at the
+                // start, so "x/docs/a.txt" matches a "docs" key; a key that only occurs inside a
+                // name does not match.
+                if (0 <= fileName.IndexOf(pathPair.Key + "/"))
                 {
-                    // The key must be followed by "/" for the replace to map the folder; a key
-                    // that only occurs inside a name matches IndexOf but leaves the name
-                    // unchanged. Dictionary order decides which key wins when several match.
+                    // Dictionary order decides which key wins when several match.
                     path = fileName.Replace(pathPair.Key + "/", pathPair.Value);
                     return Path.GetDirectoryName(path);
                 }
@@ -510,7 +514,7 @@ namespace belrafen.Windows.forms
                     // 「ファイルは、別のプロセスによって開かれているため、プロセスはファイルにアクセスできません。」
                     DeletePendigOverriteFile(entry.FileName);
                     Console.WriteLine(ex.Message);
-                    return;
+                    throw;
                 }
                 catch (Exception)
                 {

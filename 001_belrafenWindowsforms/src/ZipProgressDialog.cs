@@ -181,6 +181,11 @@ namespace belrafen.Windows.forms
                     this.AddZipTarget(zip);
                     zip.Save(this.SavePath);
                 }
+                // A cancel pressed during the save ends the dialog in Cancel.
+                if (this.bgwWorker.CancellationPending)
+                {
+                    e.Cancel = true;
+                }
             }
             catch (Exception ex)
             {
@@ -193,8 +198,8 @@ namespace belrafen.Windows.forms
 
         private void Zip_SaveProgress(object sender, SaveProgressEventArgs e)
         {
-            // Once _error is set, the rest of the save is cancelled.
-            if (this._error != null)
+            // Once _error is set or a cancel is pressed, the rest of the save is cancelled.
+            if (this._error != null || this.bgwWorker.CancellationPending)
             {
                 e.Cancel = true;
             }
