@@ -235,6 +235,17 @@ namespace belrafen.Tests
             Assert.False(new Restore().ExistsRestoreFiles(BackupType.ProgramFile, zip + ".none"));
         }
 
+        /// <summary>Cuts the program's xml file short; the call must fail and leave the file as it is.</summary>
+        private static void AssertUnreadableFileKept(string name, Action call)
+        {
+            string path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "xml", name);
+            string whole = File.ReadAllText(path);
+            File.WriteAllText(path, whole.Substring(0, whole.Length / 2));
+            Assert.ThrowsAny<Exception>(call);
+            Assert.Equal(whole.Substring(0, whole.Length / 2), File.ReadAllText(path));
+            File.WriteAllText(path, whole);
+        }
+
         private static void SaveDailySchedule(Backup backup, int id, BackupType type, string database)
         {
             backup.SaveSchedule(id, type, database, true, false, "vs1", "毎日", Interval.Day, new DateTime(2000, 1, 1, 3, 30, 0),
@@ -256,6 +267,8 @@ namespace belrafen.Tests
                 "Monday,Friday", "", 0, DateTime.Now, DateTime.Now);
             DataTable schedule = backup.ReadScheduleInfo().Tables[0];
             Assert.Equal(1, schedule.Rows.Count);
+            // a schedule file that cannot be read is not replaced by an empty schedule
+            AssertUnreadableFileKept(Backup.BACKUP_SCHEDULE_FILE_NAME, () => SaveDailySchedule(backup, -1, BackupType.ProgramFile, ""));
             DataRow row = schedule.Rows[0];
             Assert.Equal("毎週 月,金 曜日の04時05分 に実行", backup.GetScheduleContent(row));
             Assert.Equal("「belrafen2」データベース(インデックス再構築)", backup.GetBackupContent(row));
@@ -293,6 +306,7 @@ namespace belrafen.Tests
             DataTable history = backup.ReadBackupHistory().Tables[0];
             Assert.Equal("2024/01/02 03:04:05", history.Rows[0][(int)XmlHistoryColIndex.Executiontime]);
             Assert.Equal(new object[] { "", "", "False" }, new[] { history.Rows[1][5], history.Rows[1][6], history.Rows[1][7] });
+            AssertUnreadableFileKept(Backup.BACKUP_HISOTRY_FILE_NAME, () => backup.WriteBackupHistory(BackupType.ProgramFile, "", ExecutionType.Instancy, DateTime.Now, "e", file, "", true));
             Assert.True(backup.DeleteBackupFile(file));
             Assert.False(File.Exists(file));
             Assert.True(backup.DeleteBackupFile(file));

@@ -25,7 +25,8 @@ namespace belrafen.Tests
         {
             Write("server.json", "{\"productversion\": \"13.0.5026.0\", \"edition\": \"Standard Edition (64-bit)\", \"logins\": {"
                 + "\"sa\": {\"password\": \"Pass1\", \"principal_id\": 1, \"roles\": [\"sysadmin\"]},"
-                + "\"reader\": {\"password\": \"Pass2\", \"principal_id\": 2, \"roles\": []}}}");
+                + "\"reader\": {\"password\": \"Pass2\", \"principal_id\": 2, \"roles\": []},"
+                + "\"operator\": {\"password\": \"Pass3\", \"principal_id\": 3, \"roles\": [\"dbcreator\"]}}}");
             Write("master/database.json", "{\"database_id\": 1, \"recovery_model\": \"SIMPLE\"}");
             Write("belrafen1/database.json", "{\"database_id\": 5, \"recovery_model\": \"FULL\"}");
             Write("belrafen1/users.json", "{\"columns\": [[\"id\", \"int\"]], \"rows\": [[1], [2]]}");
@@ -136,6 +137,7 @@ namespace belrafen.Tests
             Assert.False(Blc.Settings.IsUseWindowsLogin(sql.ConnectionString("master")));
             Assert.Equal(string.Empty, Blc.Settings.HasSysAdminPrincipal(sql.ConnectionString("master"), false));
             Assert.Contains("[reader]", Blc.Settings.HasSysAdminPrincipal(sql.ConnectionString("master", "reader", "Pass2"), false));
+            Assert.Contains("[operator]", Blc.Settings.HasSysAdminPrincipal(sql.ConnectionString("master", "operator", "Pass3"), false));
             Assert.Throws<SqlException>(() => Blc.Settings.IsUseWindowsLogin(sql.ConnectionString("master", "sa", "wrong")));
         }
 

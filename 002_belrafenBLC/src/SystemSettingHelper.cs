@@ -176,7 +176,7 @@ namespace belrafen.BLC
         /// <returns></returns>
         public DataTable CreateEmptySystemConfig()
         {
-            // 16 is used as the column count, while XmlConfigColIndex has 17 members.
+            // 16 is the largest column index, so the table has all 17 XmlConfigColIndex columns.
             return DataHelper.CreateDataTable(16, typeof(XmlConfigColIndex), CONFIG_ELEMENT_NAME);
         }
 
@@ -575,15 +575,16 @@ namespace belrafen.BLC
             sql.AppendLine("rm.member_principal_id ");
             sql.AppendLine("FROM sys.server_role_members AS rm");
             sql.AppendLine(" INNER JOIN sys.server_principals AS p");
-            // Matches membership in any server role, not only sysadmin. Any row makes the result
-            // true.
             sql.AppendLine(" ON rm.member_principal_id = p.principal_id AND p.name = @login");
+            // Only membership in the sysadmin role counts. Any row makes the result true.
+            sql.AppendLine(" INNER JOIN sys.server_principals AS r");
+            sql.AppendLine(" ON rm.role_principal_id = r.principal_id AND r.name = @role");
 
             string principalId = string.Empty;
             using (SqlConnection conn = new SqlConnection(constr))
             {
                 conn.Open();
-                var dictList = conn.Query(sql.ToString(), new { login = login });
+                var dictList = conn.Query(sql.ToString(), new { login = login, role = "sysadmin" });
                 foreach (IDictionary<string, object> dict in dictList)
                 {
                     principalId = Convert.ToString(dict["member_principal_id"]);

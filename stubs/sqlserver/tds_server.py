@@ -458,10 +458,12 @@ def run_sql(session, sql, values):
         rows = [[g[0], g[1], var] for var, g in groups.items()]
         return result_set([("ini_type", "nvarchar"), ("ini_entry", "nvarchar"), ("ini_variable", "nvarchar")], rows), len(rows)
     m = re.fullmatch(r"SELECT rm\.member_principal_id FROM sys\.server_role_members AS rm INNER JOIN sys\.server_principals AS p "
-                     r"ON rm\.member_principal_id = p\.principal_id AND p\.name = (@\w+)", s, re.I)
+                     r"ON rm\.member_principal_id = p\.principal_id AND p\.name = (@\w+) INNER JOIN sys\.server_principals AS r "
+                     r"ON rm\.role_principal_id = r\.principal_id AND r\.name = (@\w+)", s, re.I)
     if m:
         login = server_info()["logins"].get(param(values, m.group(1)))
-        rows = [[login["principal_id"]] for _ in login.get("roles", [])] if login else []
+        role = param(values, m.group(2))
+        rows = [[login["principal_id"]] for r in login.get("roles", []) if r == role] if login else []
         return result_set([("member_principal_id", "int")], rows), len(rows)
     m = re.fullmatch(r"SELECT p\.spid FROM sys\.sysprocesses AS p INNER JOIN sys\.sysdatabases AS d ON p\.dbid = d\.dbid "
                      r"AND d\.name = (@\w+) WHERE p\.hostname != ''", s, re.I)

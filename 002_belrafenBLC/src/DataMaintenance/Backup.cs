@@ -94,13 +94,21 @@ namespace belrafen.BLC.DataMaintenance
             bool reBuildIndex = (bool)args[(int)DatabaseBackupArgsIndex.ReBuildIndex];
 
             // The order is full backup, then log backup, then index rebuild. The log backup
-            // follows the full backup in the same run.
+            // follows the full backup in the same run; a step that set e.Cancel ends the run.
             DatabaseBackup(bw, e, databaseName, backupFilePath);
+            if (e.Cancel)
+            {
+                return;
+            }
             // An empty log path means no log backup was requested. This is the sentinel used by
             // BackupDataBase.
             if (logFilePath != string.Empty)
             {
                 LogBackup(bw, e, databaseName, logFilePath);
+            }
+            if (e.Cancel)
+            {
+                return;
             }
             if (reBuildIndex)
             {
@@ -322,7 +330,7 @@ namespace belrafen.BLC.DataMaintenance
             {
                 string filePath = GetXmlFilePath(MaintenanceFileType.BackupSchedule);
                 DataSet dsSetting = XmlHelper.Read(filePath);
-                // An existing file with no tables is treated the same as an unreadable one: both
+                // An existing file with no tables is treated the same as a missing one: both
                 // produce the empty schedule.
                 if (dsSetting.Tables.Count == 0)
                 {
@@ -330,8 +338,10 @@ namespace belrafen.BLC.DataMaintenance
                 }
                 return dsSetting;
             }
-            catch (Exception)
+            catch (FileNotFoundException)
             {
+                // Only a missing file gives the empty schedule. A file that cannot be read throws,
+                // so that saving a schedule never replaces it with an empty one.
                 return CreateEmptyScheduleInfo();
             }
         }
@@ -712,7 +722,7 @@ namespace belrafen.BLC.DataMaintenance
             // The progress bar is simulated. It steps from 0 up to ProgressPercentage, 50 ms per
             // step. The SQL statement has already finished by the time this runs, so the loop only
             // paces the dialog. A SQL error message set by the info-message handler cancels the
-            // worker partway.
+            // worker partway, or at the end when no percentage arrived before the error.
             for (int i = 0; i < ProgressPercentage; i++)
             {
                 System.Threading.Thread.Sleep(50);
@@ -723,6 +733,10 @@ namespace belrafen.BLC.DataMaintenance
                     return;
                 }
                 bw.ReportProgress(i, processMessage);
+            }
+            if (!string.IsNullOrEmpty(SqlErrorMessage))
+            {
+                e.Cancel = true;
             }
         }
 
@@ -1214,11 +1228,10 @@ namespace belrafen.BLC.DataMaintenance
             string schedulerPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "belrafen.Scheduler.exe");
             
             // Two tasks run the scheduler executable as SYSTEM: one at system start, and one every
-            // 60 minutes. The path is passed unquoted, so a path containing spaces would split the
-            // /tr argument.
-            string scheduleArgument = string.Format("/create /tn {0} /sc ONSTART /tr {1} /ru system", BELRAFEN_TASK_SCHEDULE, schedulerPath);
+            // 60 minutes. The path is quoted, so a path containing spaces stays one /tr argument.
+            string scheduleArgument = string.Format("/create /tn {0} /sc ONSTART /tr \"{1}\" /ru system", BELRAFEN_TASK_SCHEDULE, schedulerPath);
             ExecuteSchtasks(scheduleArgument, true);
-            string repeatArgument = string.Format("/create /tn {0} /sc minute /mo 60 /tr {1} /ru system", BELRAFEN_REPEAT_SCHEDULE, schedulerPath);
+            string repeatArgument = string.Format("/create /tn {0} /sc minute /mo 60 /tr \"{1}\" /ru system", BELRAFEN_REPEAT_SCHEDULE, schedulerPath);
             ExecuteSchtasks(repeatArgument, true);
         }
 
@@ -1302,13 +1315,12 @@ namespace belrafen.BLC.DataMaintenance
             schtasks.StartInfo.RedirectStandardOutput = true;
 
             schtasks.Start();
-            // BeginOutputReadLine is called before the handler is attached, so lines that arrive
-            // in between are lost. WaitForExit with no arguments also waits for the asynchronous
-            // output to drain.
+            // The handler is attached before BeginOutputReadLine, so no line is lost. WaitForExit
+            // with no arguments also waits for the asynchronous output to drain.
             if (outputDataReceived)
             {
-                schtasks.BeginOutputReadLine();
                 schtasks.OutputDataReceived += Output_DataReceived;
+                schtasks.BeginOutputReadLine();
             }
             schtasks.WaitForExit();
             schtasks.Close();
@@ -1830,10 +1842,19 @@ namespace belrafen.BLC.DataMaintenance
 
                 // データベースバックアップ
                 DatabaseBackup(databaseName, backupFilePath);
+                // A SQL error that arrived as an info message fails the run.
+                if (!string.IsNullOrEmpty(SqlErrorMessage))
+                {
+                    throw new Exception(SqlErrorMessage);
+                }
                 // ログバックアップ
                 if (logBackup)
                 {
                     LogBackup(databaseName, logPath); //ログバックアップ
+                    if (!string.IsNullOrEmpty(SqlErrorMessage))
+                    {
+                        throw new Exception(SqlErrorMessage);
+                    }
                 }
 
                 // 索引の再構築

@@ -271,8 +271,10 @@ public class MaintenanceBase
 
             return dsXml;
         }
-        catch (Exception)
+        catch (FileNotFoundException)
         {
+            // Only a missing file gives the empty history. A file that cannot be read throws, so
+            // that writing the history back never replaces it with an empty one.
             return CreateEmptyBackupHistory();
         }
     }
@@ -290,7 +292,7 @@ public class MaintenanceBase
         string connStr = CreateConnectionString(@"master", MAINTENANCE_CONNECTION_TIMEOUT);
         // The device name is built from the current time so that each call registers its own
         // logical name on the server.
-        string devName = string.Format("del_file_{0}", DateTime.Now.ToString("yyyymmddhhmmss"));
+        string devName = string.Format("del_file_{0}", DateTime.Now.ToString("yyyyMMddHHmmss"));
 
         try
         {

@@ -77,6 +77,12 @@ namespace belrafen.BLC.DataMaintenance
                 // 進行状況を報告します。
                 worker.ReportProgress(i, "データベースを復元しています。");
             }
+
+            // 進行状況の通知より前にエラーとなった場合も、処理を中止します。
+            if (!string.IsNullOrEmpty(SqlErrorMessage))
+            {
+                e.Cancel = true;
+            }
         }
 
         /// <summary>
